@@ -1,0 +1,2 @@
+// Windows Forms under Mono: one form at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]

@@ -1,0 +1,74 @@
+namespace GridPrinterLib.Tests
+{
+	using System;
+	using System.Collections.Generic;
+	using System.Data;
+	using System.Drawing;
+	using System.Drawing.Printing;
+	using System.Windows.Forms;
+	using Xunit;
+
+	/// <summary>
+	/// Reaches the protected document so that a test can run the real PrintPage without a dialog.
+	/// </summary>
+	public class TestPrinter : DataGridPrinter
+	{
+		public Form Form;
+		public List<Point> Cells = new List<Point>();
+		public int PagesPrinted;
+
+		/// <summary>
+		/// A shown form with a DataGrid bound as the printer reads it: a DataSet and its table's name.
+		/// </summary>
+		public TestPrinter(int nCols, int nRows)
+		{
+			DataSet ds = new DataSet();
+			DataTable t = ds.Tables.Add("Table");
+			for(int c = 0; c < nCols; c++)
+				t.Columns.Add("Col" + c);
+			for(int r = 0; r < nRows; r++)
+				t.Rows.Add(new object[nCols]);
+
+			DataGrid grid = new DataGrid();
+			grid.Dock = DockStyle.Fill;
+			grid.DataSource = ds;
+			grid.DataMember = "Table";
+			Form = new Form();
+			Form.Controls.Add(grid);
+			Form.Show();
+			DataGrid = grid;
+
+			prtDoc.PrintController = new PreviewPrintController();
+			AfterPrintCell += delegate(object s, PrintStatusEventArgs e) { Cells.Add(e.Cell); };
+			AfterPrintPage += delegate(object s, PrintStatusEventArgs e) { PagesPrinted++; };
+		}
+
+		public PrintDocument Document { get { return prtDoc; } }
+
+		public void Run() { prtDoc.Print(); }
+
+		public string Eval(string s) { return EvalPlaceholder(s); }
+
+		protected override void Dispose(bool disposing)
+		{
+			Form.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+
+	public class DataGridPrinterTests
+	{
+		[Fact]
+		public void PrintsEveryCellOfASmallTableOnOnePage()
+		{
+			using(TestPrinter p = new TestPrinter(3, 4))
+			{
+				p.Run();
+				Assert.Equal(1, p.PagesPrinted);
+				Assert.Equal(1, p.Pages);
+				Assert.Equal(12, p.Cells.Count);
+				Assert.Equal(12, new HashSet<Point>(p.Cells).Count);
+			}
+		}
+	}
+}
