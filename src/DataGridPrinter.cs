@@ -262,7 +262,7 @@ namespace GridPrinterLib
                 RectangleF cellBound = new RectangleF(ptText.X, ptText.Y, m_grid.PreferredColumnWidth, GetColHeaderHeight(printGraphics));
 
                 // Reserve room for the caption if required. 
-                if(m_grid.CaptionVisible && m_nPage == 1)
+                if(m_grid.CaptionVisible && m_nStartRow == 0)
                     ptText.Y += GetCaptionHeight(printGraphics);
 
                 // Print the column headers if required.
@@ -618,7 +618,7 @@ namespace GridPrinterLib
                 RectangleF cellBound = new RectangleF(ptText.X, ptText.Y, m_grid.PreferredColumnWidth, GetColHeaderHeight(g));
 
                 // Reserve room for the caption if required. 
-                if(m_grid.CaptionVisible && m_nPage == 1)
+                if(m_grid.CaptionVisible && m_nStartRow == 0)
                     ptText.Y += GetCaptionHeight(g);
 
                 // Skip the column headers if required.
@@ -704,6 +704,8 @@ namespace GridPrinterLib
                 {
                     nVBlocks++;
                     nWidth = bounds.Top+nHeight;                    
+                    if( m_grid.ColumnHeadersVisible )
+                        nWidth += GetColHeaderHeight(g);
                 }
             }
 

@@ -33,6 +33,7 @@ namespace GridPrinterLib.Tests
 			grid.Dock = DockStyle.Fill;
 			grid.DataSource = ds;
 			grid.DataMember = "Table";
+			grid.CaptionText = "Table";
 			Form = new Form();
 			Form.Controls.Add(grid);
 			Form.Show();
@@ -68,6 +69,19 @@ namespace GridPrinterLib.Tests
 				Assert.Equal(1, p.Pages);
 				Assert.Equal(12, p.Cells.Count);
 				Assert.Equal(12, new HashSet<Point>(p.Cells).Count);
+			}
+		}
+
+		[Fact]
+		public void PrintsEveryCellOnceAndCountsThePagesWhenTheTableSpansPagesAcrossAndDown()
+		{
+			using(TestPrinter p = new TestPrinter(14, 112))
+			{
+				p.Run();
+				Assert.Equal(14 * 112, p.Cells.Count);
+				Assert.Equal(14 * 112, new HashSet<Point>(p.Cells).Count);
+				Assert.True(p.PagesPrinted > 2);
+				Assert.Equal(p.PagesPrinted, p.Pages);
 			}
 		}
 	}
