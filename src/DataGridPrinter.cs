@@ -322,7 +322,9 @@ namespace GridPrinterLib
                     m_nStartRow = row;
                 }
 
-                e.HasMorePages = (col < GridColCount || row < GridRowCount) && (e.PageSettings.PrinterSettings.PrintRange == PrintRange.AllPages || m_nPage < e.PageSettings.PrinterSettings.ToPage);
+                // A handler that set Cancel stops printing.
+                e.Cancel = pseaData.Cancel;
+                e.HasMorePages = !e.Cancel && (col < GridColCount || row < GridRowCount) && (e.PageSettings.PrinterSettings.PrintRange == PrintRange.AllPages || m_nPage < e.PageSettings.PrinterSettings.ToPage);
 
                 if(e.HasMorePages) m_nPage++;
             }

@@ -15,7 +15,6 @@ namespace GridPrinterLib.Tests
 	{
 		public Form Form;
 		public List<Point> Cells = new List<Point>();
-		public int PagesPrinted;
 
 		/// <summary>
 		/// A shown form with a DataGrid bound as the printer reads it: a DataSet and its table's name.
@@ -41,10 +40,11 @@ namespace GridPrinterLib.Tests
 
 			prtDoc.PrintController = new PreviewPrintController();
 			AfterPrintCell += delegate(object s, PrintStatusEventArgs e) { Cells.Add(e.Cell); };
-			AfterPrintPage += delegate(object s, PrintStatusEventArgs e) { PagesPrinted++; };
 		}
 
 		public PrintDocument Document { get { return prtDoc; } }
+
+		public int PagesPrinted { get { return ((PreviewPrintController)prtDoc.PrintController).GetPreviewPageInfo().Length; } }
 
 		public void Run() { prtDoc.Print(); }
 
@@ -82,6 +82,18 @@ namespace GridPrinterLib.Tests
 				Assert.Equal(14 * 112, new HashSet<Point>(p.Cells).Count);
 				Assert.True(p.PagesPrinted > 2);
 				Assert.Equal(p.PagesPrinted, p.Pages);
+			}
+		}
+
+		[Fact]
+		public void CancelSetByAHandlerStopsPrinting()
+		{
+			using(TestPrinter p = new TestPrinter(4, 200))
+			{
+				p.BeforePrintPage += delegate(object s, PrintStatusEventArgs e) { e.Cancel = p.CurrentPage == 2; };
+				p.Run();
+				Assert.Equal(2, p.PagesPrinted);
+				Assert.Equal(2, p.CurrentPage);
 			}
 		}
 	}
