@@ -79,6 +79,7 @@ namespace GridPrinterLib
                     p.Height = 40;
                     p.Dock = DockStyle.Bottom;
                     Controls.Add(p);
+                    p.BringToFront();	// the preview control is not docked and would cover the panel
 
                     // Remove the toolbar divider seperating the default tools from the close button
                     if (bt != null)
