@@ -187,12 +187,12 @@ namespace GridPrinterLib.Tests
 				}
 				p.QueryPageSettings += delegate { log.Add("QueryPageSettings"); };
 				p.Run();
-				Assert.Equal(("QueryPageSettings BeforePrintPage -1,-1 BeforePrintHeader -1,-1 AfterPrintHeader -1,-1 "
+				Assert.Equal("QueryPageSettings BeforePrintPage -1,-1 BeforePrintHeader -1,-1 AfterPrintHeader -1,-1 "
 					+ "BeforePrintHeaderCell -1,0 AfterPrintHeaderCell -1,0 BeforePrintHeaderCell -1,1 AfterPrintHeaderCell -1,1 "
 					+ "BeforePrintCell 0,0 AfterPrintCell 0,0 BeforePrintCell 0,1 AfterPrintCell 0,1 "
 					+ "BeforePrintCell 1,0 AfterPrintCell 1,0 BeforePrintCell 1,1 AfterPrintCell 1,1 "
-					+ "BeforePrintCaption -1,-1 AfterPrintCaption -1,-1 BeforePrintFooter -1,-1 AfterPrintFooter -1,-1 AfterPrintPage -1,-1").Split(' '),
-					log.SelectMany(l => l.Split(' ')));
+					+ "BeforePrintCaption -1,-1 AfterPrintCaption -1,-1 BeforePrintFooter -1,-1 AfterPrintFooter -1,-1 AfterPrintPage -1,-1",
+					string.Join(" ", log));
 			}
 		}
 
