@@ -378,7 +378,7 @@ namespace GridPrinterLib
             if(BeforePrintCellHandler != null && !pseaData.Cancel)
                 BeforePrintCellHandler(this, pseaData);
 
-			float nCellWidth = (float)bounds.Width;
+			float nCellWidth = bounds.Width;
 
 			// Print the cell in its own brush
 			g.FillRectangle((nRow % 2 == 0) ? m_CellBrush : m_CellAltBrush, bounds.Left, bounds.Top, bounds.Width, bounds.Height);
