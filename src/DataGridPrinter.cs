@@ -676,38 +676,38 @@ namespace GridPrinterLib
         {
             int    nHBlocks = 1,
                    nVBlocks = 1;
-            float  nWidth = bounds.Left;
-            float  nHeight = 0;
+            float  nPos = bounds.Left;
+            float  nSize = 0;
 
             for (int col = 0; col < GridColCount; col++)
             {
-                nHeight = GetCellWidth(col, (int)bounds.Width);
-                if ((nWidth + nHeight) <= bounds.Right)
-                    nWidth += nHeight;
+                nSize = GetCellWidth(col, (int)bounds.Width);
+                if ((nPos + nSize) <= bounds.Right)
+                    nPos += nSize;
                 else
                 {
                     nHBlocks++;
-                    nWidth = bounds.Left+nHeight;                    
+                    nPos = bounds.Left+nSize;                    
                 }
             }
 
-            nWidth = bounds.Top;
+            nPos = bounds.Top;
             if(m_grid.CaptionVisible)
-                nWidth += GetCaptionHeight(g);
+                nPos += GetCaptionHeight(g);
             if( m_grid.ColumnHeadersVisible )
-                nWidth += GetColHeaderHeight(g);
+                nPos += GetColHeaderHeight(g);
 
             for (int row = 0; row < GridRowCount; row++)
             {
-                nHeight = GetCellHeight(row);
-                if ((nWidth + nHeight) <= bounds.Bottom)
-                    nWidth += nHeight;
+                nSize = GetCellHeight(row);
+                if ((nPos + nSize) <= bounds.Bottom)
+                    nPos += nSize;
                 else
                 {
                     nVBlocks++;
-                    nWidth = bounds.Top+nHeight;                    
+                    nPos = bounds.Top+nSize;                    
                     if( m_grid.ColumnHeadersVisible )
-                        nWidth += GetColHeaderHeight(g);
+                        nPos += GetColHeaderHeight(g);
                 }
             }
 
