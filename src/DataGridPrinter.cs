@@ -730,17 +730,17 @@ namespace GridPrinterLib
 
         protected virtual float GetColHeaderHeight(Graphics g)
         {
-            String tmp = "";
+            String sCaptions = "";
             for (int col = 0; col < GridTable.Columns.Count; col++)
-                tmp += GridTable.Columns[col].Caption;
+                sCaptions += GridTable.Columns[col].Caption;
 
             if( m_grid.GridLineStyle != DataGridLineStyle.None )
-                return g.MeasureString(tmp,
+                return g.MeasureString(sCaptions,
                                        m_grid.HeaderFont,
                                        0,
                                        m_sf).Height + 2 * m_GridLinePen.Width;
             else
-                return g.MeasureString(tmp,
+                return g.MeasureString(sCaptions,
                                        m_grid.HeaderFont,
                                        0,
                                        m_sf).Height;
